@@ -81,18 +81,18 @@ namespace UnityEngine
 				else pendingAwake.Add(c);
 			}
 			foreach (var b in Behaviours())
-				if (!b.started) { b.started = true; Call(b, "Start", null); }
+				if (!b.started && Live(b)) { b.started = true; Call(b, "Start", null); }
 			Input.Dispatch();
 			Time.frameTime += Time.frameDelta;
 			while (Time.fixedTime + Time.fixedDeltaTime <= Time.frameTime + 1e-7)
 			{
 				Time.fixedTime += Time.fixedDeltaTime;
 				Time.inFixed = true;
-				foreach (var b in Behaviours()) if (b.started) Call(b, "FixedUpdate", null);
+				foreach (var b in Behaviours()) if (b.started && Live(b)) Call(b, "FixedUpdate", null);
 				Physics.Step(Time.fixedDeltaTime);
 				Time.inFixed = false;
 			}
-			foreach (var b in Behaviours()) if (b.started) Call(b, "Update", null);
+			foreach (var b in Behaviours()) if (b.started && Live(b)) Call(b, "Update", null);
 			foreach (var c in coroutines.ToArray())
 			{
 				if (c.done || c.lastFrame == frameCount) continue;
@@ -112,6 +112,8 @@ namespace UnityEngine
 						if (c is MonoBehaviour b && b.awoken && b.enabled && !b.destroyed) list.Add(b);
 			return list;
 		}
+
+		static bool Live(MonoBehaviour b) => !b.destroyed && b.enabled && b.go.inScene && b.go.activeInHierarchy;
 
 		static void Awake(Component c)
 		{
@@ -259,7 +261,7 @@ namespace UnityEngine
 				bool engine = k.Assembly == typeof(Host).Assembly;
 				foreach (var f in k.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (f.IsNotSerialized || f.IsInitOnly) continue;
+					if ((f.Attributes & (FieldAttributes.NotSerialized | FieldAttributes.InitOnly)) != 0) continue;
 					if (!engine && !f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
 					f.SetValue(to, MapValue(f.GetValue(from), map));
 				}
