@@ -111,14 +111,32 @@ public static class Escena
 		Objeto("Luces_tunel_map");
 		var chekpoints = Objeto("chekpoints");
 		Objeto("spark");
-		Objeto("agua", null, 0, -200, 0);
+		// Beside the city: water, the water patch, a tunnel, a hydrant and obstacles on layers 10 and 14.
+		var agua = Objeto("agua", null, -80, 0.5f, 100);
+		agua.tag = "agua";
+		agua.layer = 4;
+		Caja(agua, 20, 2, 20, true);
+		Caja(Objeto("parche_agua", null, -80, 1, 130), 10, 4, 10, true).gameObject.AddComponent<parche_agua>();
+		var tunel = Objeto("tunel", null, -80, 1, 160);
+		tunel.tag = "tunel";
+		Caja(tunel, 10, 6, 20, true);
+		var hidrante = Objeto("hidrante", null, -80, 0.5f, 60);
+		Caja(hidrante, 0.5f, 1, 0.5f);
+		hidrante.AddComponent<Rigidbody>().isKinematic = true;
+		hidrante.AddComponent<fx_postes>().fuente = Objeto("fuente", hidrante.transform).AddComponent<ParticleSystem>().transform;
+		foreach (int capa in new[] { 10, 14 })
+		{
+			var obstaculo = Objeto("obstaculo" + capa, null, capa == 10 ? -80 : -100, 1, 200);
+			obstaculo.layer = capa;
+			Caja(obstaculo, 1, 2, 1);
+		}
 		var bulbo = Objeto("bulbo", Objeto("_bulbos").transform);
 
 		// Traffic: a loop up one lane beside the road and down the other, each waypoint naming the next.
 		var tr0 = Objeto("tr0");
 		var vias = new adonde[20];
 		for (int i = 0; i < 20; i++)
-			vias[i] = Objeto("" + i, tr0.transform, i < 10 ? 25 : 35, 0.5f, i < 10 ? 60 * i : 60 * (19 - i)).AddComponent<adonde>();
+			vias[i] = Objeto("" + i, tr0.transform, i < 10 ? 25 : 35, 1, i < 10 ? 60 * i : 60 * (19 - i)).AddComponent<adonde>();
 		for (int i = 0; i < 20; i++) vias[i].target = new[] { vias[(i + 1) % 20].transform };
 
 		var tr = Objeto("tr");
@@ -275,6 +293,9 @@ public static class Escena
 			var esquina = Objeto(e, c.transform, e.EndsWith("l") ? -0.9f : 0.9f, 0, e.Contains("_f") ? 2 : -2);
 			Caja(esquina, 0.4f, 0.4f, 0.4f);
 		}
+		var colCarro = Objeto("col_carro", c.transform);
+		colCarro.tag = "col_carro";
+		Caja(colCarro, 1.6f, 0.8f, 3.6f, true);
 		var ojos = Objeto("ojos_car", Objeto("ojos", c.transform).transform, 0, 0, 3);
 		Caja(ojos, 2, 1, 2, true);
 		ojos.AddComponent<ojos_car>().mat_postes = new Material { name = "poste_roto" };

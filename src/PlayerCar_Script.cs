@@ -199,6 +199,7 @@ public class PlayerCar_Script : MonoBehaviour
 				((CamSmoothFollow) micamara.GetComponent(typeof(CamSmoothFollow))).target = transform;
 				((CamSmoothFollow) micamara.GetComponent(typeof(CamSmoothFollow))).target_pos = transform.Find("pos_camara");
 				bcar = GameObject.Find("bcar");
+				((botones) bcar.GetComponent(typeof(botones))).objeto = gameObject;
 				bcar.active = false;
 				((CamSmoothFollow) micamara.GetComponent(typeof(CamSmoothFollow))).arranca();
 			} else {

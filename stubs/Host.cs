@@ -82,6 +82,7 @@ namespace UnityEngine
 			}
 			foreach (var b in Behaviours())
 				if (!b.started && Live(b)) { b.started = true; Call(b, "Start", null); }
+			Input.Smooth(frame);
 			Input.Dispatch();
 			Time.frameTime += Time.frameDelta;
 			while (Time.fixedTime + Time.fixedDeltaTime <= Time.frameTime + 1e-7)
@@ -315,7 +316,8 @@ namespace UnityEngine
 		}
 
 		// Input, fed by the host.
-		public static void SetAxis(string axis, float value) => Input.axes[axis] = value;
+		/// <summary>The value a key or stick holds the axis at; GetAxis moves toward it frame by frame.</summary>
+		public static void SetAxis(string axis, float value) => Input.held[axis] = value;
 		public static void KeyDown(string key) => Input.down.Add(key);
 		public static void KeyUp(string key) => Input.up.Add(key);
 		public static void SetTouches(params Touch[] touches) => Input.current = touches;

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine, written for the scripts in src/: input, screen, device facts,
 // quality settings, application and player preferences. The host (Host.cs) sets what a device would.
+using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -15,13 +16,24 @@ namespace UnityEngine
 
 	public static class Input
 	{
-		internal static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
+		internal static readonly Dictionary<string, float> axes = new Dictionary<string, float>(), held = new Dictionary<string, float>();
 		internal static readonly HashSet<string> down = new HashSet<string>(), up = new HashSet<string>();
 		internal static readonly List<(string, Vector3)> mouseEvents = new List<(string, Vector3)>();
 		internal static Touch[] current = new Touch[0];
 		internal static Vector3 accel;
 
 		public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out var v) ? v : 0;
+
+		/// <summary>As Unity's keyboard axes: toward the held value at 3 a second, snapping to 0 on a reversal.</summary>
+		internal static void Smooth(float dt)
+		{
+			foreach (var (axis, target) in held)
+			{
+				float v = GetAxis(axis);
+				if (v * target < 0) v = 0;
+				axes[axis] = Math.Abs(target - v) <= 3 * dt ? target : v + Math.Sign(target - v) * 3 * dt;
+			}
+		}
 		public static bool GetKeyDown(string name) => down.Contains(name);
 		public static bool GetKeyUp(string name) => up.Contains(name);
 		public static Touch[] touches => (Touch[])current.Clone();
@@ -53,6 +65,7 @@ namespace UnityEngine
 		internal static void Clear()
 		{
 			axes.Clear();
+			held.Clear();
 			EndFrame();
 			mouseEvents.Clear();
 			current = new Touch[0];
