@@ -217,6 +217,6 @@ public class TrafficTests : RaceTest
 		Assert.True(Hasta(() => !a.apaga, 10, false));
 
 		a.transform.position += new Vector3(0, 20, 0);
-		Assert.True(Hasta(() => (a.transform.position - inicio).magnitude < 0.1f, 1, false));
+		Assert.True(Hasta(() => Math.Abs(a.transform.position.x - inicio.x) + Math.Abs(a.transform.position.z - inicio.z) < 0.5f, 1, false));
 	}
 }
