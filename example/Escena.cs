@@ -288,7 +288,8 @@ public static class Escena
 			w[i].radius = 0.4f;
 			w[i].suspensionDistance = 0.2f;
 		}
-		foreach (var e in new[] { "esquina_fl", "esquina_fr", "esquina_bl", "esquina_br" })
+		// collision_car counts hits on colliders with "esque" in their name.
+		foreach (var e in new[] { "esquina_esque_fl", "esquina_esque_fr", "esquina_esque_bl", "esquina_esque_br" })
 		{
 			var esquina = Objeto(e, c.transform, e.EndsWith("l") ? -0.9f : 0.9f, 0, e.Contains("_f") ? 2 : -2);
 			Caja(esquina, 0.4f, 0.4f, 0.4f);

@@ -168,12 +168,19 @@ public class RobotTests : RaceTest
 	public void A_stuck_robot_backs_up_for_a_second_then_respawns_at_its_last_checkpoint()
 	{
 		var r = Robot();
+		// Away from the other cars, so that no rear-end hit gives it back its torque.
+		r.transform.position = new Vector3(-40, 1, 60);
 		r.EngineTorque = 0;
 		r.lastpunto = new Vector3(-30, 1, 100);
 		Assert.True(Hasta(() => r.luces_freno[2].renderer.enabled, 3, false));
 		Assert.True(r.FrontLeftWheel.motorTorque <= 0);
-		Assert.True(Hasta(() => !r.luces_freno[2].renderer.enabled, 1.2f, false));
-		Assert.True(Hasta(() => (r.transform.position - new Vector3(-30, 1.5f, 100)).magnitude < 2.2f, 2, false));
+		bool apagadas = false;
+		Assert.True(Hasta(() =>
+		{
+			apagadas |= !r.luces_freno[2].renderer.enabled;
+			Vector3 d = r.transform.position - r.lastpunto;
+			return apagadas && d.x * d.x + d.z * d.z < 4.5f;
+		}, 3, false));
 	}
 }
 

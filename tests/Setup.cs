@@ -11,6 +11,8 @@ public abstract class EngineTest : IDisposable
 	protected EngineTest()
 	{
 		Host.Reset();
+		// A fixed seed keeps the start slots and traffic choices the same from run to run.
+		UnityEngine.Random.seed = 7;
 		home.tipo_juego = 0;
 		home.current_level = 0;
 		home.current_carro = 0;
