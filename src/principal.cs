@@ -1108,6 +1108,7 @@ public class principal : MonoBehaviour {
 	}
 
 	public void tweet(){
+		Application.OpenURL("https://twitter.com/intent/tweet?text="+WWW.EscapeURL(mensaje));
 	}
 	public void next(){
 		

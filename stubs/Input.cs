@@ -109,6 +109,11 @@ namespace UnityEngine
 		}
 	}
 
+	public class WWW
+	{
+		public static string EscapeURL(string s) => System.Net.WebUtility.UrlEncode(s);
+	}
+
 	/// <summary>Kept in memory for the run.</summary>
 	public static class PlayerPrefs
 	{
