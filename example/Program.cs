@@ -1,5 +1,5 @@
 // The host's part, not the game: sets the menu's settings, builds the level scene and plays it.
-// dotnet run --project example -- [practice|countdown|first] [night]
+// dotnet run --project example -- [practice|countdown|first|multi] [night]
 using System;
 using System.Linq;
 using UnityEngine;
@@ -9,10 +9,10 @@ public static class Program
 	public static void Main(string[] args)
 	{
 		string modo = args.FirstOrDefault(a => a != "night") ?? "countdown";
-		int tipo = Array.IndexOf(new[] { "practice", "countdown", "first" }, modo);
+		int tipo = Array.IndexOf(new[] { "practice", "countdown", "first", "multi" }, modo);
 		if (tipo < 0)
 		{
-			Console.WriteLine("usage: dotnet run --project example -- [practice|countdown|first] [night]");
+			Console.WriteLine("usage: dotnet run --project example -- [practice|countdown|first|multi] [night]");
 			return;
 		}
 		Host.Reset();
@@ -24,6 +24,9 @@ public static class Program
 		home.unidades = false;
 		home.sound_fx = home.musica = true;
 		home.denoche = args.Contains("night");
+		// multi: the menu made this process the server, on the loopback stand-in, for one player.
+		home.numjugadores = 1;
+		if (tipo == 3) Network.InitializeServer(1, 25000, false);
 		Console.WriteLine("mode " + modo + (home.denoche ? ", night" : ", day"));
 
 		var main = Escena.Construye();

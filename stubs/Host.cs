@@ -284,6 +284,8 @@ namespace UnityEngine
 
 		// The loopback network, as the host sees it.
 		public static IReadOnlyList<RPCCall> sentRPCs => Network.sent;
+		/// <summary>The buffered calls, from this process and from peers, that a peer joining later would get.</summary>
+		public static IReadOnlyList<RPCCall> bufferedRPCs => Network.buffered;
 
 		/// <summary>Another peer on the loopback network, numbered as the server numbers its players.</summary>
 		public static NetworkPlayer Peer(int index) => new NetworkPlayer("127.0.0.1", 25000 + index) { index = index };
@@ -306,8 +308,12 @@ namespace UnityEngine
 		}
 
 		/// <summary>Delivers a peer's call as the network would: its [RPC] method runs with a NetworkMessageInfo from that peer.</summary>
-		public static void ReceiveRPC(NetworkViewID view, string name, NetworkPlayer sender, params object[] args)
-			=> Network.Deliver(NetworkView.Find(view), name, sender, args);
+		public static void ReceiveRPC(NetworkViewID view, string name, NetworkPlayer sender, RPCMode mode, params object[] args)
+		{
+			if (mode == RPCMode.AllBuffered || mode == RPCMode.OthersBuffered)
+				Network.buffered.Add(new RPCCall { view = view, name = name, mode = mode, sender = sender, args = args });
+			Network.Deliver(NetworkView.Find(view), name, sender, args);
+		}
 
 		/// <summary>Sends a network message (OnPlayerDisconnected and the like) to every behaviour, as Unity does.</summary>
 		public static void Broadcast(string message, object value)

@@ -82,6 +82,8 @@ namespace UnityEngine
 			bool here = mode == RPCMode.All || mode == RPCMode.AllBuffered || mode == RPCMode.Server && Network.isServer;
 			if (!(mode == RPCMode.Server && Network.isServer))
 				Network.Send(new RPCCall { view = viewID, name = name, mode = mode, sender = Network.player, args = args });
+			if (mode == RPCMode.AllBuffered || mode == RPCMode.OthersBuffered)
+				Network.buffered.Add(new RPCCall { view = viewID, name = name, mode = mode, sender = Network.player, args = args });
 			if (here) Network.Deliver(this, name, Network.player, args);
 		}
 
@@ -95,7 +97,7 @@ namespace UnityEngine
 	public static class Network
 	{
 		static int lastViewID;
-		internal static readonly List<RPCCall> sent = new List<RPCCall>();
+		internal static readonly List<RPCCall> sent = new List<RPCCall>(), buffered = new List<RPCCall>();
 		public static bool isServer { get; internal set; }
 		public static bool isClient { get; internal set; }
 		public static int maxConnections { get; set; }
@@ -105,6 +107,7 @@ namespace UnityEngine
 		{
 			lastViewID = 0;
 			sent.Clear();
+			buffered.Clear();
 			isServer = isClient = false;
 			maxConnections = 0;
 			player = new NetworkPlayer("127.0.0.1", 0);
@@ -127,7 +130,7 @@ namespace UnityEngine
 		public static void Destroy(GameObject gameObject) => Object.Destroy(gameObject);
 
 		/// <summary>Drops the calls of that player kept in the buffer.</summary>
-		public static void RemoveRPCs(NetworkPlayer player) => sent.RemoveAll(c => c.sender == player && c.mode == RPCMode.AllBuffered);
+		public static void RemoveRPCs(NetworkPlayer player) => buffered.RemoveAll(c => c.sender == player);
 
 		public static void DestroyPlayerObjects(NetworkPlayer player)
 		{
