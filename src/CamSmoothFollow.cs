@@ -14,8 +14,6 @@ public class CamSmoothFollow : MonoBehaviour
 	public Transform target_pos;
 	public GameObject flecha2;
 	public int num_camara;
-	public float suavidad = 5;
-	public float altura_interior = 1.2f;
 	private bool sigue;
 
 	public virtual void arranca()
@@ -30,9 +28,10 @@ public class CamSmoothFollow : MonoBehaviour
 			Vector3 destino = target_pos.position;
 			if (num_camara == 1)
 			{
-				destino = target.position + target.up * altura_interior;
+				// The view from the car itself, a little above its centre.
+				destino = target.position + target.up * 1.2f;
 			}
-			transform.position = Vector3.Lerp(transform.position, destino, suavidad * Time.deltaTime);
+			transform.position = Vector3.Lerp(transform.position, destino, 5 * Time.deltaTime);
 			transform.LookAt(target.position + target.forward * 10);
 		}
 	}

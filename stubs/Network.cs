@@ -9,7 +9,7 @@ namespace UnityEngine
 {
 	public enum RPCMode { Server, Others, OthersBuffered, All, AllBuffered }
 	public enum NetworkDisconnection { LostConnection, Disconnected }
-	public enum NetworkConnectionError { NoError = 0, ConnectionFailed = 15, TooManyConnectedPlayers = 18 }
+	public enum NetworkConnectionError { NoError = 0, ConnectionFailed = 15 }
 
 	[AttributeUsage(AttributeTargets.Method)]
 	public sealed class RPCAttribute : Attribute { }
@@ -43,7 +43,6 @@ namespace UnityEngine
 	{
 		public NetworkPlayer sender;
 		public NetworkView networkView;
-		public double timestamp;
 	}
 
 	/// <summary>A call this process sent to other peers, kept for the host to read.</summary>
@@ -153,7 +152,7 @@ namespace UnityEngine
 					var ps = m.GetParameters();
 					var call = new List<object>(args ?? new object[0]);
 					if (ps.Length == call.Count + 1 && ps[ps.Length - 1].ParameterType == typeof(NetworkMessageInfo))
-						call.Add(new NetworkMessageInfo { sender = sender, networkView = view, timestamp = Time.time });
+						call.Add(new NetworkMessageInfo { sender = sender, networkView = view });
 					Host.Invoke(b, m, call.ToArray());
 				}
 			}
