@@ -40,9 +40,7 @@ namespace UnityEngine
 			QualitySettings.masterTextureLimit = 0;
 			Screen.width = 1024;
 			Screen.height = 768;
-			SystemInfo.supportsAccelerometer = false;
-			SystemInfo.processorCount = 2;
-			SystemInfo.graphicsMemorySize = 512;
+			SetDevice(false, 2, 512);
 		}
 
 		/// <summary>Keeps a built hierarchy out of the scene, as a prefab asset: not found, not updated.</summary>
@@ -52,7 +50,6 @@ namespace UnityEngine
 			return root;
 		}
 
-		public static void SetScreen(int width, int height) { Screen.width = width; Screen.height = height; }
 		public static void SetDevice(bool accelerometer, int processors, int graphicsMemory)
 		{
 			SystemInfo.supportsAccelerometer = accelerometer;
@@ -108,9 +105,8 @@ namespace UnityEngine
 		{
 			var list = new List<MonoBehaviour>();
 			foreach (var g in objects.ToArray())
-				if (g.inScene && g.activeInHierarchy)
-					foreach (var c in g.components.ToArray())
-						if (c is MonoBehaviour b && b.awoken && b.enabled && !b.destroyed) list.Add(b);
+				foreach (var c in g.components.ToArray())
+					if (c is MonoBehaviour b && b.awoken && Live(b)) list.Add(b);
 			return list;
 		}
 
@@ -213,7 +209,7 @@ namespace UnityEngine
 			foreach (var c in coroutines.ToArray()) if (c.owner == owner && c.methodName == name) Stop(c);
 		}
 
-		internal static void StopCoroutinesUnder(GameObject g)
+		internal static void StopInactiveCoroutines()
 		{
 			foreach (var c in coroutines.ToArray()) if (!c.owner.go.activeInHierarchy) Stop(c);
 		}

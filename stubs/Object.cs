@@ -58,7 +58,7 @@ namespace UnityEngine
 		{
 			if (self == value) return;
 			self = value;
-			if (!value) Host.StopCoroutinesUnder(this);
+			if (!value) Host.StopInactiveCoroutines();
 			else if (activeInHierarchy && inScene) Host.AwakeUnder(this);
 		}
 
