@@ -155,6 +155,21 @@ public class RobotTests : RaceTest
 	}
 
 	[Fact]
+	public void A_robot_at_speed_brakes_before_a_sharp_turn()
+	{
+		Construye(2);
+		Host.Step();
+		// The checkpoint after the first one turns sharply right, as the robots read it at their Start.
+		main.puntos[1].position += new Vector3(60, 0, -50);
+		Assert.True(Hasta(() => main.comienza, 10, false));
+		var r = main.robotcar[0].GetComponent<PlayerCar_Script>();
+		Assert.Equal(0, r.backLeft.brakeTorque);
+		r.rigidbody.velocity = r.transform.forward * 25;
+		Assert.True(Hasta(() => r.backLeft.brakeTorque == 800, 0.3f, false));
+		Assert.True(r.luces_freno[0].renderer.enabled);
+	}
+
+	[Fact]
 	public void A_feeler_meeting_layer_10_or_14_swerves()
 	{
 		var r = Robot();
@@ -197,7 +212,7 @@ public class TrafficTests : RaceTest
 	}
 
 	[Fact]
-	public void Traffic_parks_then_drives_over_the_ground_from_waypoint_to_waypoint()
+	public void Traffic_parks_then_drives_over_the_ground_from_waypoint_to_waypoint_and_a_collision_stops_it()
 	{
 		var a = Visible();
 		Vector3 inicio = a.transform.position;
@@ -208,6 +223,11 @@ public class TrafficTests : RaceTest
 		Assert.True(Hasta(() => a.proximo != primero, 15, false));
 		Assert.Equal(0.9f, a.transform.position.y, 1);
 		Assert.Contains(a.proximo.transform, primero.target);
+		Assert.False(a.apaga);
+		Carro.transform.rotation = a.transform.rotation;
+		Carro.transform.position = a.transform.position + a.transform.forward * 3.5f;
+		Host.Step();
+		Assert.True(a.apaga);
 	}
 
 	[Fact]
