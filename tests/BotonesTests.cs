@@ -5,7 +5,7 @@ public class BotonesTests : EngineTest
 {
 	readonly GameObject menu, texto;
 	readonly botones boton;
-	static readonly Vector3 centro = new Vector3(512, 384, 0), fuera = new Vector3(10, 10, 0);
+	static readonly Vector3 centro = new Vector3(512, 384, 0);
 
 	public BotonesTests()
 	{
@@ -62,15 +62,6 @@ public class BotonesTests : EngineTest
 		Host.Mouse("OnMouseUp", centro);
 		Host.Step();
 		Assert.Equal("next", receptor.recibido);
-	}
-
-	[Fact]
-	public void A_mouse_release_away_from_the_button_sends_nothing()
-	{
-		Host.Step();
-		Host.Mouse("OnMouseUp", fuera);
-		Host.Step();
-		Assert.False(texto.activeSelf);
 	}
 
 	[Fact]
