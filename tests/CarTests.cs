@@ -205,7 +205,7 @@ public class TrafficTests : RaceTest
 	{
 		Construye(1);
 		Host.Step();
-		var trafico = (System.Collections.ArrayList)typeof(principal).GetField("fakes_coches", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(main);
+		var trafico = Trafico;
 		Assert.Equal(4, trafico.Count);
 		foreach (GameObject q in trafico) if ((q.transform.position - main.camara.position).magnitude < 150) return q.GetComponent<ai_simple>();
 		return null;

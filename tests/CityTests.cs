@@ -123,7 +123,7 @@ public class EyesTests : RaceTest
 		MiraA(hidrante.transform.position);
 		Assert.False(fuente.isPlaying);
 
-		var trafico = (System.Collections.ArrayList)typeof(principal).GetField("fakes_coches", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(main);
+		var trafico = Trafico;
 		ai_simple coche = null;
 		foreach (GameObject q in trafico) if (q.activeSelf) coche = q.GetComponent<ai_simple>();
 		Assert.False(coche.apaga);
@@ -156,8 +156,7 @@ public class EyesTests : RaceTest
 		abajo.transform.position += new Vector3(3, 0, 1);
 		abajo.transform.eulerAngles = new Vector3(0, 0, 80);
 		MiraA(new Vector3(-50, 0, 0));
-		Pulsa(main.bpausa.gameObject);
-		Assert.True(Hasta(() => Item(2).texto2.activeSelf, 1, false));
+		AbreMenu();
 		Pulsa(Item(1).texto2);
 		Host.Run(0.5f);
 		Assert.True(donde == abajo.transform.position);

@@ -87,8 +87,7 @@ public class MultiTests : RaceTest
 		Construye(3);
 		Assert.True(Hasta(() => main.comienza, 10, false));
 		var antes = Carro;
-		Pulsa(main.bpausa.gameObject);
-		Assert.True(Hasta(() => Item(2).texto2.activeSelf, 1, false));
+		AbreMenu();
 		Pulsa(Item(1).texto2);
 		Assert.Equal(RPCMode.All, Enviada("reinicia_multi").mode);
 		Assert.False(main.comienza);

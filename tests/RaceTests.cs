@@ -18,6 +18,15 @@ public abstract class RaceTest : EngineTest
 	protected static GameObject Carro => GameObject.Find("PlayerCar");
 	protected fx_boton Item(int i) => main.menu1.GetComponent<fx_menu>().botones[i].GetComponent<fx_boton>();
 	protected bool MenuAbierto => Item(0).fondo.activeSelf;
+	/// <summary>The traffic cars principal spawned.</summary>
+	protected System.Collections.ArrayList Trafico => (System.Collections.ArrayList)typeof(principal).GetField("fakes_coches", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(main);
+
+	/// <summary>Presses the pause button and waits until the race's menu is fully shown.</summary>
+	protected void AbreMenu()
+	{
+		Pulsa(main.bpausa.gameObject);
+		Assert.True(Hasta(() => Item(2).texto2.activeSelf, 1, false));
+	}
 
 	/// <summary>Frames until the condition holds, the player driving or standing still; false when it never did.</summary>
 	protected static bool Hasta(Func<bool> condicion, float segundos, bool conduce = true)
@@ -109,8 +118,7 @@ public class CountdownTests : RaceTest
 	{
 		Assert.True(Hasta(() => main.hud_left.text.EndsWith("1/6"), 15));
 		var antes = Carro;
-		Pulsa(main.bpausa.gameObject);
-		Assert.True(Hasta(() => Item(2).texto2.activeSelf, 1, false));
+		AbreMenu();
 		Pulsa(Item(1).texto2);
 		Assert.Equal(1, Time.timeScale);
 		Assert.True(Hasta(() => main.comienza, 10, false));
@@ -125,8 +133,7 @@ public class CountdownTests : RaceTest
 	{
 		Assert.True(Hasta(() => main.comienza, 10, false));
 		home.current_level = 1;
-		Pulsa(main.bpausa.gameObject);
-		Assert.True(Hasta(() => Item(2).texto2.activeSelf, 1, false));
+		AbreMenu();
 		// As gameover sets the button after a win.
 		main.boton_esp.GetComponent<botones>().funcion = "next";
 		Pulsa(main.boton_esp);
@@ -254,7 +261,7 @@ public class CityLightsTests : RaceTest
 		}
 		foreach (Transform d in GameObject.Find("decoracion").transform)
 			Assert.Equal((d.position - camara).sqrMagnitude <= 22500, d.gameObject.activeSelf);
-		var trafico = (System.Collections.ArrayList)typeof(principal).GetField("fakes_coches", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(main);
+		var trafico = Trafico;
 		Assert.NotEmpty(trafico);
 		foreach (GameObject q in trafico)
 			Assert.Equal((q.transform.position - camara).sqrMagnitude <= 22500, q.activeSelf);
