@@ -49,7 +49,6 @@ public static class Escena
 		b.fireButton = imagen;
 		b.objeto = objeto;
 		b.funcion = funcion;
-		b.parametro2 = "";
 		return b;
 	}
 

@@ -48,6 +48,6 @@ public static class Program
 			}
 		}
 		Console.WriteLine("result: " + main.informacion.guiText.text.Replace("\n", " | "));
-		Console.WriteLine("best time saved: " + PlayerPrefs.GetString("level" + tipo + "_" + home.current_level, "(none)"));
+		Console.WriteLine("last win's time saved: " + PlayerPrefs.GetString("level" + tipo + "_" + home.current_level, "(none)"));
 	}
 }

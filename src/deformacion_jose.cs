@@ -30,13 +30,13 @@ public class deformacion_jose : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Restores the undented mesh and moves lights above 2000 back down by 3000.
+	/// Restores the undented mesh and moves each light back down by 3000 until it is no longer above 2000.
 	/// </summary>
 	public virtual void resetea (){
 		mesh.vertices = orig_vertices;
 		vertices = mesh.vertices;
 		foreach(Transform i in luces_freno){
-			if(i.localPosition.y > 2000){
+			while(i.localPosition.y > 2000){
 				Vector3 pos = i.localPosition;
 				pos.y = pos.y - 3000;
 				i.localPosition = pos;

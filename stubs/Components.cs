@@ -19,6 +19,8 @@ namespace UnityEngine
 	{
 		Material shared;
 		[NonSerialized] bool instanced;
+		/// <summary>Visibility at the end of the last frame, to send OnBecameVisible and OnBecameInvisible.</summary>
+		[NonSerialized] internal bool wasVisible;
 		public bool enabled { get; set; } = true;
 		public bool receiveShadows { get; set; } = true;
 		public bool isVisible => enabled && gameObject.activeInHierarchy;
@@ -46,6 +48,8 @@ namespace UnityEngine
 	{
 		Mesh shared;
 		[NonSerialized] bool instanced;
+		/// <summary>Visibility at the end of the last frame, to send OnBecameVisible and OnBecameInvisible.</summary>
+		[NonSerialized] internal bool wasVisible;
 		public Mesh sharedMesh { get => shared; set { shared = value; instanced = false; } }
 
 		public Mesh mesh

@@ -98,6 +98,13 @@ namespace UnityEngine
 				bool ready = c.waitFor is Coroutine inner ? inner.done : c.waitFor is WaitForSeconds ? Time.frameTime >= c.resumeAt - 1e-6 : true;
 				if (ready) Advance(c);
 			}
+			foreach (var g in objects.ToArray())
+				foreach (var c in g.components.ToArray())
+					if (c is Renderer r && !r.destroyed && g.inScene && r.wasVisible != r.isVisible)
+					{
+						r.wasVisible = !r.wasVisible;
+						Send(g, r.wasVisible ? "OnBecameVisible" : "OnBecameInvisible", null);
+					}
 			Input.EndFrame();
 		}
 
@@ -115,6 +122,15 @@ namespace UnityEngine
 		static void Awake(Component c)
 		{
 			if (c is MonoBehaviour b && !b.awoken) { b.awoken = true; Call(b, "Awake", null); }
+		}
+
+		/// <summary>Public array and string fields that the class leaves null start empty, as Unity's serializer gives them.</summary>
+		internal static void Serialized(Component c)
+		{
+			foreach (var f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+				if (!f.IsNotSerialized && f.GetValue(c) == null)
+					if (f.FieldType == typeof(string)) f.SetValue(c, "");
+					else if (f.FieldType.IsArray) f.SetValue(c, Array.CreateInstance(f.FieldType.GetElementType(), 0));
 		}
 
 		internal static void AwakeUnder(GameObject g)

@@ -71,6 +71,7 @@ namespace UnityEngine
 		public Component AddComponent(Type type)
 		{
 			var c = (Component)Activator.CreateInstance(type, true);
+			Host.Serialized(c);
 			Attach(c);
 			Host.pendingAwake.Add(c);
 			return c;

@@ -28,7 +28,6 @@ public class BotonesTests : EngineTest
 		boton.fireButton = b.AddComponent<GUITexture>();
 		boton.objeto = menu;
 		boton.funcion = "enciende";
-		boton.parametro2 = "";
 	}
 
 	[Fact]

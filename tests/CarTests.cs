@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -212,7 +213,7 @@ public class TrafficTests : RaceTest
 	}
 
 	[Fact]
-	public void Traffic_parks_then_drives_over_the_ground_from_waypoint_to_waypoint_and_a_collision_stops_it()
+	public void Traffic_parks_then_drives_over_the_ground_from_waypoint_to_waypoint_a_collision_stops_it_and_a_hidden_car_drives_once_seen()
 	{
 		var a = Visible();
 		Vector3 inicio = a.transform.position;
@@ -228,6 +229,18 @@ public class TrafficTests : RaceTest
 		Carro.transform.position = a.transform.position + a.transform.forward * 3.5f;
 		Host.Step();
 		Assert.True(a.apaga);
+
+		var oculto = Trafico.Cast<GameObject>().First(q => !q.activeSelf).GetComponent<ai_simple>();
+		var siguiente = oculto.proximo;
+		Vector3 lejos = Carro.transform.position, cerca = oculto.transform.position - oculto.transform.forward * 20;
+		Carro.transform.position = cerca;
+		Host.Run(1);
+		Assert.True(oculto.gameObject.activeSelf && oculto.apaga);
+		Carro.transform.position = lejos;
+		Host.Run(3);
+		Assert.False(oculto.gameObject.activeSelf);
+		Carro.transform.position = cerca;
+		Assert.True(Hasta(() => oculto.proximo != siguiente, 15, false));
 	}
 
 	[Fact]

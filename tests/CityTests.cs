@@ -16,11 +16,12 @@ public class CrashTests : RaceTest
 		muro = GameObject.Find("obstaculo10");
 	}
 
-	/// <summary>Sends the car at 20 units a second so that its front-left corner meets the wall in the next step.</summary>
-	void Embiste()
+	/// <summary>Sends the car at 20 units a second so that a corner meets the wall in the next step: the front-left one,
+	/// or turned round, the back-right one (or the back-left one one lado over).</summary>
+	void Embiste(float giro = 0, float lado = 0.9f)
 	{
-		Carro.transform.rotation = Quaternion.identity;
-		Carro.transform.position = new Vector3(muro.transform.position.x + 0.9f, Carro.transform.position.y, muro.transform.position.z - 0.5f - 2.4f);
+		Carro.transform.rotation = Quaternion.Euler(0, giro, 0);
+		Carro.transform.position = new Vector3(muro.transform.position.x + lado, Carro.transform.position.y, muro.transform.position.z - 0.5f - 2.4f);
 		Carro.rigidbody.velocity = new Vector3(0, 0, 20);
 		float antes = choque.can_coli;
 		Assert.True(Hasta(() => choque.can_coli > antes + 0.1f, 0.1f, false));
@@ -63,7 +64,11 @@ public class CrashTests : RaceTest
 		var pintura = choque.elbody.renderer.material;
 		var original = choque.elbody.GetComponent<MeshFilter>().mesh.vertices;
 		choque.can_coli = 41;
-		Embiste();
+		Embiste(180);
+		Host.Run(0.3f);
+		Embiste(180, -0.9f);
+		Host.Run(0.3f);
+		Assert.True(choque.elbody.GetComponent<deformacion_jose>().luces_freno[6].localPosition.y > 5000);
 		Carro.rigidbody.velocity = Vector3.zero;
 		Assert.True(choque.fuego.emit && choque.SlipPrefab.emit);
 		Assert.Equal(100, Carro.GetComponent<PlayerCar_Script>().EngineTorque);
@@ -86,7 +91,7 @@ public class CrashTests : RaceTest
 		Assert.Equal(600, Carro.GetComponent<PlayerCar_Script>().EngineTorque);
 		Assert.Equal(0, choque.can_coli);
 		Assert.Equal(original, choque.elbody.GetComponent<MeshFilter>().mesh.vertices);
-		Assert.True(choque.elbody.GetComponent<deformacion_jose>().luces_freno[0].localPosition.y < 2000);
+		Assert.All(choque.elbody.GetComponent<deformacion_jose>().luces_freno, luz => Assert.True(luz.localPosition.y < 2000));
 		Assert.Empty(Host.errors);
 	}
 }

@@ -44,6 +44,14 @@ public class MultiTests : RaceTest
 		Assert.Equal("Robot", suyo.tag);
 
 		Assert.True(Hasta(() => main.el321.activeSelf && main.el321.guiText.text == "go", 6, false));
+		var cheks = GameObject.Find("chekpoints").transform;
+		for (int i = 0; i < 3; i++)
+		{
+			suyo.transform.position = cheks.GetChild(i).position;
+			Host.Run(0.1f);
+		}
+		Assert.Equal(3, suyo.GetComponent<PlayerCar_Script>().currentWaypoint);
+		Assert.Empty(Host.errors);
 		Assert.True(Hasta(() => MenuAbierto, 60));
 		Assert.Matches(@"^1\. TEST  \d\d:\d\d:\d\n$", main.informacion.guiText.text);
 		Assert.Equal("Next", main.tboton_esp.text);
