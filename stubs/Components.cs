@@ -48,8 +48,6 @@ namespace UnityEngine
 	{
 		Mesh shared;
 		[NonSerialized] bool instanced;
-		/// <summary>Visibility at the end of the last frame, to send OnBecameVisible and OnBecameInvisible.</summary>
-		[NonSerialized] internal bool wasVisible;
 		public Mesh sharedMesh { get => shared; set { shared = value; instanced = false; } }
 
 		public Mesh mesh

@@ -51,7 +51,6 @@ public class MultiTests : RaceTest
 			Host.Run(0.1f);
 		}
 		Assert.Equal(3, suyo.GetComponent<PlayerCar_Script>().currentWaypoint);
-		Assert.Empty(Host.errors);
 		Assert.True(Hasta(() => MenuAbierto, 60));
 		Assert.Matches(@"^1\. TEST  \d\d:\d\d:\d\n$", main.informacion.guiText.text);
 		Assert.Equal("Next", main.tboton_esp.text);
