@@ -149,15 +149,10 @@ public class PlayerCar_Script : MonoBehaviour
 
 	public Material mat_avatar;
 
-	public PlayerCar_Script()
-	{
-		// Computed from the field initializer value, so a MaxEngineRPM later set in the Inspector
-		// is not reflected here; the engine pitch scale stays based on 3000 RPM (1/3000).
-		recip_maxEngine = 1 / MaxEngineRPM;
-	}
-
 	public virtual IEnumerator Start()
 	{
+		// Computed here, once MaxEngineRPM holds the value set in the Inspector.
+		recip_maxEngine = 1 / MaxEngineRPM;
 		if (home.tipo_juego == 3) {
 			multiplayer=true;
 		}
@@ -394,7 +389,7 @@ public class PlayerCar_Script : MonoBehaviour
 		// checkpoints in separate lanes.
 		punto = puntos[0].position + pos_hor * puntos[0].right;
 		punto2 = puntos[1].position ;
-		punto2 = punto2 + pos_hor * Vector3.right;
+		punto2 = punto2 + pos_hor * puntos[1].right;
 		lastpunto = transform.position;
 	}
 	public virtual IEnumerator resetea()
@@ -727,7 +722,7 @@ public class PlayerCar_Script : MonoBehaviour
 				currentWaypoint++;
 				if (currentWaypoint + 1 < puntos.Length) {
 					punto2 = puntos[currentWaypoint + 1].position;
-					punto2 = punto2 + pos_hor * Vector3.right;
+					punto2 = punto2 + pos_hor * puntos[currentWaypoint + 1].right;
 				}
 			}
 		}

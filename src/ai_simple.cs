@@ -161,6 +161,7 @@ public class ai_simple : MonoBehaviour
 	    Sombra();
 	    yield return new WaitForSeconds(2);
 	    apaga = false;
+	    activo = true;
 	}
 	
 	/// <summary>
@@ -379,7 +380,8 @@ public class ai_simple : MonoBehaviour
 	        AudioSource.PlayClipAtPoint(expSound, transform.position);
 	        AudioSource.PlayClipAtPoint(bocina, transform.position);
 	    }
-	    // activo is never set back to true here, so only the first collision starts parate.
+	    // activo is false from parate until reinicia lets the car drive again, so a stopped car
+	    // does not start parate again.
 	    if(activo)
 	    {
 	        StartCoroutine(parate());

@@ -20,8 +20,8 @@ public class cam_car : MonoBehaviour
 	
 	public virtual void Update ()
 	{
-	    transform.LookAt(target);
 	    transform.position = target.position + cameraFollowOffset;
+	    transform.LookAt(target);
 	}
 	
 	public virtual void Main ()

@@ -200,6 +200,8 @@ public class collision_car : MonoBehaviour
                     }
                 }
                 ((deformacion_jose) (object) elbody.GetComponent(typeof(deformacion_jose))).NearestVertexTo(impact, 0.05f); //llamo a modificar valores vertex más cerca donde hay impacto
+                // One hit counts once, however many contact points it reports.
+                break;
             }
     }
 

@@ -29,7 +29,7 @@ public class flecha : MonoBehaviour
     }
 
     /// <summary>
-    /// Each call swaps the followed object between PlayerCar and pos_cam_flecha.
+    /// Finds the followed object again for the current camera: PlayerCar, or pos_cam_flecha after foo.
     /// </summary>
     public virtual void arranca()
     {

@@ -413,15 +413,16 @@ public class principal : MonoBehaviour {
 		
 		if (Network.isServer){
 			cuantos_llegaron ++;
+			int llegada = cuantos_llegaron;
 			
 			level = niveles[home.current_level].name;
 		
 			
 			networkView.RPC("asigna_numero", info.sender, info.networkView.viewID, cuantos_llegaron, level);
 			yield return new WaitForSeconds(0.1f);
-			// The server starts the race only when the number of arrivals equals
+			// The server starts the race only when this arrival is the one that makes
 			// home.numjugadores. RPCMode.All makes the server run arranca_multiplayer as well.
-			if (cuantos_llegaron==home.numjugadores){
+			if (llegada==home.numjugadores){
 				yield return new WaitForSeconds(2);
 				networkView.RPC("arranca_multiplayer", RPCMode.All);
 			}
@@ -562,7 +563,7 @@ public class principal : MonoBehaviour {
 			PlayerCar.GetComponent<PlayerCar_Script>().nivel =GameObject.Find(level);
 			
 		actualiza_HUD();
-		StartCoroutine(arranco());
+		StartCoroutine("arranco");
 		
 		yield return new WaitForSeconds(0.5f);
 		
@@ -827,7 +828,7 @@ public class principal : MonoBehaviour {
 			displaySeconds = (int)seconds;
 			displayMinutes = (int)minutes;
 
-			tiempo= string.Format("{0:00}:{1:00}:{2:0}",displayMinutes,displaySeconds,auxhora*10%9);
+			tiempo= string.Format("{0:00}:{1:00}:{2:0}",displayMinutes,displaySeconds,(int)(auxhora*10)%10);
 
 			velo.text = txt;
 			hud_right.text =tiempo;
@@ -992,7 +993,7 @@ public class principal : MonoBehaviour {
 		displaySeconds = (int)seconds;
 		displayMinutes = (int)minutes;
 
-		string tiempo = string.Format("{0:00}:{1:00}:{2:0}",displayMinutes,displaySeconds,auxhora*10%9);
+		string tiempo = string.Format("{0:00}:{1:00}:{2:0}",displayMinutes,displaySeconds,(int)(auxhora*10)%10);
 			
 		// Counts the finishers so far. Every entry ends with "\n", so Split returns one more piece
 		// than there are lines. An empty list gives 1 and the first finisher is numbered "1.".
@@ -1041,7 +1042,7 @@ public class principal : MonoBehaviour {
 				displaySeconds = (int)seconds2;
 				displayMinutes = (int)minutes2;
 
-				tiempo = string.Format("{0:00}:{1:00}:{2:0}",displayMinutes,displaySeconds,mitiempo*10%9);
+				tiempo = string.Format("{0:00}:{1:00}:{2:0}",displayMinutes,displaySeconds,(int)(mitiempo*10)%10);
 			
 				gane=true;
 				informacion.guiText.text = "good job!\nLevel "+(home.current_level+1)+" cleared in "+tiempo;
@@ -1149,8 +1150,8 @@ public class principal : MonoBehaviour {
      	} else  {
 		
 		el321.active = false;
-		// StopCoroutine by name only stops coroutines started by name, as inicia does with
-		// "arranco".
+		// StopCoroutine by name only stops coroutines started by name, as inicia and
+		// arranca_multiplayer do with "arranco".
 		StopCoroutine("arranco");
 		
 		if (home.tipo_juego!=1 && home.tipo_juego!=3){

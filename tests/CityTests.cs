@@ -56,6 +56,13 @@ public class CrashTests : RaceTest
 		Assert.Equal(golpe + 0.00009f, choque.can_coli, 6);
 		Host.Run(0.5f);
 		Assert.True(new Vector3(-128.68f, -23.91366f, -422.6865f) == choque.chispas.transform.position);
+
+		// One hit that reports several contact points on a corner adds its damage once.
+		float antes = choque.can_coli;
+		var esquina = Carro.transform.Find("esquina_esque_fr").GetComponent<BoxCollider>();
+		var punto = new ContactPoint { point = esquina.transform.position, thisCollider = esquina };
+		choque.OnCollisionEnter(new Collision { relativeVelocity = new Vector3(0, 0, -20), contacts = new[] { punto, punto, punto } });
+		Assert.Equal(antes + 0.0009f * 400, choque.can_coli, 3);
 	}
 
 	[Fact]

@@ -10,10 +10,10 @@ public class MultiTests : RaceTest
 	static RPCCall Enviada(string nombre) => Host.sentRPCs.Last(c => c.name == nombre);
 
 	[Fact]
-	public void The_server_waits_for_the_players_numbers_them_and_starts_everyone_then_lists_the_finishers()
+	public void The_server_waits_for_the_players_numbers_them_and_starts_everyone_once_then_lists_the_finishers()
 	{
 		Network.InitializeServer(4, 25000, false);
-		home.numjugadores = 2;
+		home.numjugadores = 3;
 		Construye(3);
 		Host.Step();
 		Assert.Equal("waiting for the players...", main.informacion.guiText.text);
@@ -25,7 +25,11 @@ public class MultiTests : RaceTest
 		var numero = Enviada("asigna_numero");
 		Assert.Equal(Host.Peer(1), numero.target);
 		Assert.Equal(new object[] { Vista, 2, "nivel1" }, numero.args);
+		// The last two players arrive within 0.1 s of each other: the race starts once.
+		Host.Run(0.05f);
+		Host.ReceiveRPC(Vista, "entre_mundo", Host.Peer(2), RPCMode.Server);
 		Host.Run(2.2f);
+		Assert.Single(Host.sentRPCs, c => c.name == "arranca_multiplayer");
 		Assert.Equal(RPCMode.All, Enviada("arranca_multiplayer").mode);
 		Assert.Equal(6, GameObject.Find("chekpoints").transform.childCount);
 		Vector3 d = Carro.transform.position - main.sartpos[0];
