@@ -159,8 +159,8 @@ public class PlayerCar_Script : MonoBehaviour
 		audio.pitch = 0.2f;
 		movil = SystemInfo.supportsAccelerometer;
 		lastpos = transform.position;
-		rigidbody.centerOfMass = new Vector3(rigidbody.centerOfMass.x, (float)-1.5, rigidbody.centerOfMass.z);
-		rigidbody.centerOfMass = new Vector3(rigidbody.centerOfMass.x, rigidbody.centerOfMass.y, (float)-0.15);
+		rigidbody.centerOfMass = new Vector3(rigidbody.centerOfMass.x, -1.5f, rigidbody.centerOfMass.z);
+		rigidbody.centerOfMass = new Vector3(rigidbody.centerOfMass.x, rigidbody.centerOfMass.y, -0.15f);
 		// Fixed at six slots, so a GearRatio array longer than six throws in the loop below, and
 		// any slot past GearRatio.Length stays 0, which gives no torque in that gear.
 		Re_GearRatio = new float[6];
@@ -174,7 +174,7 @@ public class PlayerCar_Script : MonoBehaviour
 		alto = Screen.height/2;
 		// In single player every instance counts as local; in network play only the owner drives,
 		// and the other copies are renamed and tagged so they act as rivals.
-		if (((Component)this).networkView.isMine || !multiplayer) {
+		if (networkView.isMine || !multiplayer) {
 			soyyo = true;
 		} else {
 			transform.name = "LosOtros";
@@ -219,7 +219,7 @@ public class PlayerCar_Script : MonoBehaviour
 		backRight.brakeTorque = 50;
 		// Audio starts muted and is raised after a short delay, so the first engine sound is not
 		// heard at the initial pitch.
-		yield return new WaitForSeconds((float)0.1);
+		yield return new WaitForSeconds(0.1f);
 
 		audio.volume = 1;
 	}
@@ -415,7 +415,7 @@ public class PlayerCar_Script : MonoBehaviour
 				inputSteer = 0.7f;
 			else
 				inputSteer=-0.7f;
-			yield return new WaitForSeconds((float)0.60);
+			yield return new WaitForSeconds(0.6f);
 			bol_girando = false;
 		}
 	}
@@ -427,7 +427,7 @@ public class PlayerCar_Script : MonoBehaviour
 				inputSteer = 0.5f;
 			else
 				inputSteer = -0.5f;
-			yield return new WaitForSeconds((float)0.30);
+			yield return new WaitForSeconds(0.3f);
 			bol_girando = false;
 		}
 	}
@@ -632,7 +632,7 @@ public class PlayerCar_Script : MonoBehaviour
 			luces_freno[1].renderer.enabled=true;
 			backLeft.brakeTorque = 600;
 			backRight.brakeTorque = 600;
-			yield return new WaitForSeconds((float)0.01);
+			yield return new WaitForSeconds(0.01f);
 			backLeft.brakeTorque = 0;
 			backRight.brakeTorque = 0;
 			inputTorque = 0.4f;

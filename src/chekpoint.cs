@@ -38,7 +38,7 @@ public class chekpoint : MonoBehaviour
         flecha_sostenedor = GameObject.Find("flecha_sostenedor");
         // Only checkpoints below currentCheq + 3 are shown at start, so at most three are visible
         // ahead.
-        if (num < ((principal) (object) hand.GetComponent(typeof(principal))).currentCheq + 3) {
+        if (num < ((principal) hand.GetComponent(typeof(principal))).currentCheq + 3) {
             transform.active = true;
             transform.renderer.enabled = true;
         }
@@ -84,22 +84,22 @@ public class chekpoint : MonoBehaviour
     {
         // A robot only counts when its own currentWaypoint equals num; out-of-order crossings are
         // ignored.
-        if (other.transform.root.tag == "Robot" && ((PlayerCar_Script) (object) other.transform.root.GetComponent(typeof(PlayerCar_Script))).currentWaypoint == num) {
-            ((PlayerCar_Script) (object) other.transform.root.GetComponent(typeof(PlayerCar_Script))).lastpunto = transform.position + new Vector3(0, 2f, 0);
-            ((PlayerCar_Script) (object) other.transform.root.GetComponent(typeof(PlayerCar_Script))).cruzarobot();
+        if (other.transform.root.tag == "Robot" && ((PlayerCar_Script) other.transform.root.GetComponent(typeof(PlayerCar_Script))).currentWaypoint == num) {
+            ((PlayerCar_Script) other.transform.root.GetComponent(typeof(PlayerCar_Script))).lastpunto = transform.position + new Vector3(0, 2f, 0);
+            ((PlayerCar_Script) other.transform.root.GetComponent(typeof(PlayerCar_Script))).cruzarobot();
             StartCoroutine_Auto(FX_Red());
         }
         // The player counts only at the current checkpoint; the hand check covers the first half
         // second after Start.
-        if (other.transform.root.tag == "jugador" && (bool) hand && ((principal) (object) hand.GetComponent(typeof(principal))).currentCheq == num) {
+        if (other.transform.root.tag == "jugador" && hand && ((principal) hand.GetComponent(typeof(principal))).currentCheq == num) {
             if (home.sound_fx) audio.Play();
-            ((principal) (object) hand.GetComponent(typeof(principal))).currentCheq = ((principal) (object) hand.GetComponent(typeof(principal))).currentCheq + 1;
-            ((principal) (object) hand.GetComponent(typeof(principal))).siguiente();
+            ((principal) hand.GetComponent(typeof(principal))).currentCheq = ((principal) hand.GetComponent(typeof(principal))).currentCheq + 1;
+            ((principal) hand.GetComponent(typeof(principal))).siguiente();
             // The first child is turned off at once so the crossing shows before the blue flash
             // ends.
             transform.GetChild(0).active = false;
-            ((PlayerCar_Script) (object) other.transform.root.GetComponent(typeof(PlayerCar_Script))).punto = ((flecha) (object) flecha_sostenedor.GetComponent(typeof(flecha))).tr.position;
-            ((PlayerCar_Script) (object) other.transform.root.GetComponent(typeof(PlayerCar_Script))).lastpunto = transform.position + new Vector3(0, 2f, 0);
+            ((PlayerCar_Script) other.transform.root.GetComponent(typeof(PlayerCar_Script))).punto = ((flecha) flecha_sostenedor.GetComponent(typeof(flecha))).tr.position;
+            ((PlayerCar_Script) other.transform.root.GetComponent(typeof(PlayerCar_Script))).lastpunto = transform.position + new Vector3(0, 2f, 0);
             StartCoroutine_Auto(FX_Blue());
             // carro is shown here and hidden again when FX_Blue finishes.
             carro.renderer.enabled = true;
@@ -117,7 +117,7 @@ public class chekpoint : MonoBehaviour
             hijo = hijoTransform;
             // Every child of the root must carry a chekpoint, since the component result is used
             // without a check.
-            if (((chekpoint) (object) hijo.GetComponent(typeof(chekpoint))).num < ((principal) (object) hand.GetComponent(typeof(principal))).currentCheq + 3 && ((chekpoint) (object) hijo.GetComponent(typeof(chekpoint))).num > ((principal) (object) hand.GetComponent(typeof(principal))).currentCheq) {
+            if (((chekpoint) hijo.GetComponent(typeof(chekpoint))).num < ((principal) hand.GetComponent(typeof(principal))).currentCheq + 3 && ((chekpoint) hijo.GetComponent(typeof(chekpoint))).num > ((principal) hand.GetComponent(typeof(principal))).currentCheq) {
                 hijo.transform.renderer.enabled = true;
             }
         }

@@ -50,10 +50,10 @@ public class collision_car : MonoBehaviour
         chispas = GameObject.Find("spark");
         // The emitters are switched off one second in, and ori_torque is saved then; damage that
         // arrives earlier uses ori_torque 0.
-        yield return new WaitForSeconds((float) 1);
+        yield return new WaitForSeconds(1);
         SlipPrefab.emit = false;
         fuego.emit = false;
-        ori_torque = ((PlayerCar_Script) (object) GetComponent(typeof(PlayerCar_Script))).EngineTorque;
+        ori_torque = ((PlayerCar_Script) GetComponent(typeof(PlayerCar_Script))).EngineTorque;
     }
 
     public virtual void FixedUpdate()
@@ -73,7 +73,7 @@ public class collision_car : MonoBehaviour
     /// </summary>
     public virtual IEnumerator apaga_chispas(float waitTime)
     {
-        ((PlayerCar_Script) (object) GetComponent(typeof(PlayerCar_Script))).EngineTorque = ori_torque - can_coli;
+        ((PlayerCar_Script) GetComponent(typeof(PlayerCar_Script))).EngineTorque = ori_torque - can_coli;
         if (can_coli > 20) { //% de choque para echar chispas
             SlipPrefab.emit = true;
             // Spark emission is half the damage, capped at 20, with the minimum half of that; e.g.
@@ -84,7 +84,7 @@ public class collision_car : MonoBehaviour
             SlipPrefab.maxEmission = cmax;
         }
         if (can_coli > 40) { //% de choque para llamaradas
-            ((PlayerCar_Script) (object) GetComponent(typeof(PlayerCar_Script))).EngineTorque = 100; //apago el motor y dejo que el carro se deslize
+            ((PlayerCar_Script) GetComponent(typeof(PlayerCar_Script))).EngineTorque = 100; //apago el motor y dejo que el carro se deslize
             fuego.emit = true;
             // Starting this on every heavy hit is harmless since secuencia_activada lets only one
             // run at a time.
@@ -126,7 +126,7 @@ public class collision_car : MonoBehaviour
             var explosionPos = transform.localPosition;
             if (home.sound_fx) AudioSource.PlayClipAtPoint(expSound5, explosionPos);
             elbody.audio.Stop(); //paro sonido del motor
-            ((PlayerCar_Script) (object) GetComponent(typeof(PlayerCar_Script))).EngineTorque = 0; //apago el motor
+            ((PlayerCar_Script) GetComponent(typeof(PlayerCar_Script))).EngineTorque = 0; //apago el motor
             audio.Stop(); //paro sonido chasis
             rigidbody.AddExplosionForce(power, explosionPos, radius); //empujo carro
             exp1.emit = true;
@@ -162,7 +162,7 @@ public class collision_car : MonoBehaviour
             yield return new WaitForSeconds(5); //espero 5 seg
             elbody.renderer.material = oldMaterial; //vuelvo a poner el buen material
             transform.Find("WheelColliders").active = true;
-            ((deformacion_jose) (object) elbody.GetComponent(typeof(deformacion_jose))).resetea(); //uso la resetea del script del deformacion_jose vertex
+            ((deformacion_jose) elbody.GetComponent(typeof(deformacion_jose))).resetea(); //uso la resetea del script del deformacion_jose vertex
             //centro de gravedad
             var num = -1.5f;
             var vector = rigidbody.centerOfMass;
@@ -170,7 +170,7 @@ public class collision_car : MonoBehaviour
             rigidbody.centerOfMass = vector;
             can_coli = 0;
             secuencia_activada = false;
-            ((PlayerCar_Script) (object) GetComponent(typeof(PlayerCar_Script))).EngineTorque = ori_torque; //vuelvo a encender el motor
+            ((PlayerCar_Script) GetComponent(typeof(PlayerCar_Script))).EngineTorque = ori_torque; //vuelvo a encender el motor
             if (home.sound_fx) audio.Play(); //vuelvo a activar el motor
         }
     }
@@ -199,7 +199,7 @@ public class collision_car : MonoBehaviour
                         if (dangerDamage > 2000) AudioSource.PlayClipAtPoint(expSound4, transform.position);
                     }
                 }
-                ((deformacion_jose) (object) elbody.GetComponent(typeof(deformacion_jose))).NearestVertexTo(impact, 0.05f); //llamo a modificar valores vertex más cerca donde hay impacto
+                ((deformacion_jose) elbody.GetComponent(typeof(deformacion_jose))).NearestVertexTo(impact, 0.05f); //llamo a modificar valores vertex más cerca donde hay impacto
                 // One hit counts once, however many contact points it reports.
                 break;
             }
@@ -228,7 +228,7 @@ public class collision_car : MonoBehaviour
                         // Scrapes add a fixed small damage, unlike impacts, which scale with
                         // speed.
                         can_coli += 0.00009f;
-                        ((deformacion_jose) (object) elbody.GetComponent(typeof(deformacion_jose))).NearestVertexTo(enumerator[index].point, 0.01f);
+                        ((deformacion_jose) elbody.GetComponent(typeof(deformacion_jose))).NearestVertexTo(enumerator[index].point, 0.01f);
                         StartCoroutine_Auto(apaga_chispas(0.2f));
                     }
                 }

@@ -29,7 +29,7 @@ public class fx_menu : MonoBehaviour
         lastInterval = Time.realtimeSinceStartup;
         // Uses real time rather than Time.time, so the pause still elapses when Time.timeScale is
         // 0, for example while the game is paused behind the menu.
-        while (Time.realtimeSinceStartup < lastInterval + (double)q)
+        while (Time.realtimeSinceStartup < lastInterval + q)
         {
             yield return null;
         }
@@ -41,9 +41,9 @@ public class fx_menu : MonoBehaviour
 
     public virtual IEnumerator enciende()
     {
-        for (float i = 0f; i < botones.Length; i++)
+        for (int i = 0; i < botones.Length; i++)
         {
-            StartCoroutine_Auto(((fx_boton)botones[(int)i].GetComponent(typeof(fx_boton))).enciende());
+            StartCoroutine_Auto(((fx_boton)botones[i].GetComponent(typeof(fx_boton))).enciende());
             // Yielding on the wait staggers the buttons 0.05 seconds apart; the button's own
             // coroutine is not awaited, so its effects overlap.
             yield return StartCoroutine_Auto(waitasec(0.05f));
@@ -52,9 +52,9 @@ public class fx_menu : MonoBehaviour
 
     public virtual IEnumerator apaga()
     {
-        for (float i = 0f; i < botones.Length; i++)
+        for (int i = 0; i < botones.Length; i++)
         {
-            StartCoroutine_Auto(((fx_boton)botones[(int)i].GetComponent(typeof(fx_boton))).apaga());
+            StartCoroutine_Auto(((fx_boton)botones[i].GetComponent(typeof(fx_boton))).apaga());
             yield return StartCoroutine_Auto(waitasec(0.05f));
         }
     }
@@ -64,9 +64,9 @@ public class fx_menu : MonoBehaviour
     /// </summary>
     public virtual void apaga2()
     {
-        for (float i = 0f; i < botones.Length; i++)
+        for (int i = 0; i < botones.Length; i++)
         {
-            ((fx_boton)botones[(int)i].GetComponent(typeof(fx_boton))).apaga2();
+            ((fx_boton)botones[i].GetComponent(typeof(fx_boton))).apaga2();
         }
     }
 
