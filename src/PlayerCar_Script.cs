@@ -164,8 +164,7 @@ public class PlayerCar_Script : MonoBehaviour
 		// Fixed at six slots, so a GearRatio array longer than six throws in the loop below, and
 		// any slot past GearRatio.Length stays 0, which gives no torque in that gear.
 		Re_GearRatio = new float[6];
-		int i=0;
-		for (; i < GearRatio.Length; i++) {
+		for (int i=0; i < GearRatio.Length; i++) {
 			// Holds reciprocals so torque is divided by the ratio with a multiply; a zero ratio
 			// gives infinity here.
 			Re_GearRatio[i] = 1 / GearRatio[i];
@@ -333,10 +332,8 @@ public class PlayerCar_Script : MonoBehaviour
 			rigidbody.velocity = new Vector3(1, 0, 0);
 			rigidbody.angularVelocity = Vector3.zero;
 			transform.position = minDistPos + new Vector3(0,1.6f,0);
-			int i=0;
-			Vector3 fv = transform.eulerAngles;fv.x=i;transform.eulerAngles = fv;
-			i=0;
-			fv = transform.eulerAngles;fv.z=i;transform.eulerAngles = fv;
+			Vector3 fv = transform.eulerAngles;fv.x=0;transform.eulerAngles = fv;
+			fv = transform.eulerAngles;fv.z=0;transform.eulerAngles = fv;
 		} else {
 			StartCoroutine(resetea());
 		}
@@ -527,8 +524,7 @@ public class PlayerCar_Script : MonoBehaviour
 					if (movil) {
 						FrontLeftWheel.steerAngle = 20 * Input.acceleration.x * frenando;
 						FrontRightWheel.steerAngle = 20 * Input.acceleration.x * frenando;
-						int i=0;
-						for (; i < Input.touchCount; i++) {
+						for (int i=0; i < Input.touchCount; i++) {
 							if (Input.GetTouch(i).phase == TouchPhase.Stationary) {
 								// The screen is split at its middle: a held touch on the right
 								// accelerates and one on the left brakes or reverses. A touch
@@ -598,8 +594,7 @@ public class PlayerCar_Script : MonoBehaviour
 		// if none does, the gear stays the same.
 		if (EngineRPM >= MaxEngineRPM) {
 			int i = CurrentGear;
-			int i2=0;
-			for (; i2 < GearRatio.Length; i2++) {
+			for (int i2=0; i2 < GearRatio.Length; i2++) {
 				if (FrontLeftWheel.rpm * GearRatio[i2] < MaxEngineRPM) {
 					i = i2;
 					break;

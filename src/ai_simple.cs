@@ -133,13 +133,10 @@ public class ai_simple : MonoBehaviour
 	    // Layer mask 2048 is layer 11 only, so only that layer counts as ground.
 	    if(Physics.Raycast(transform.position, new Vector3(0, -1, 0), out rcHit, float.PositiveInfinity, 2048))
 	    {
-	        float GroundDis;
-	        GroundDis = rcHit.distance;
-	        actual_distance = GroundDis;
-	        Vector3 dirForward;
+	        actual_distance = rcHit.distance;
 	        // Crossing right with the ground normal gives a forward vector tangent to the slope; a
 	        // zero result means the normal lies along right, so the rotation is left unchanged.
-	        dirForward = Vector3.Normalize(Vector3.Cross(transform.right, rcHit.normal));
+	        Vector3 dirForward = Vector3.Normalize(Vector3.Cross(transform.right, rcHit.normal));
 	        if(dirForward != Vector3.zero)
 	        {
 	            transform.rotation = Quaternion.LookRotation(dirForward, new Vector3(0, 1, 0));
@@ -228,8 +225,7 @@ public class ai_simple : MonoBehaviour
 	                if(actual_distance != GroundDis)
 	                {
 	                    actual_distance = GroundDis;
-	                    Vector3 dirForward;
-	                    dirForward = Vector3.Normalize(Vector3.Cross(transform.right, rcHit.normal));
+	                    Vector3 dirForward = Vector3.Normalize(Vector3.Cross(transform.right, rcHit.normal));
 	                    if(dirForward != Vector3.zero)
 	                    {
 	                        newRot = Quaternion.LookRotation(dirForward, new Vector3(0, 1, 0));

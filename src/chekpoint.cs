@@ -112,9 +112,7 @@ public class chekpoint : MonoBehaviour
     /// </summary>
     public virtual void fin_fx()
     {
-        Transform hijo;
-        foreach (Transform hijoTransform in transform.root) {
-            hijo = hijoTransform;
+        foreach (Transform hijo in transform.root) {
             // Every child of the root must carry a chekpoint, since the component result is used
             // without a check.
             if (((chekpoint) hijo.GetComponent(typeof(chekpoint))).num < ((principal) hand.GetComponent(typeof(principal))).currentCheq + 3 && ((chekpoint) hijo.GetComponent(typeof(chekpoint))).num > ((principal) hand.GetComponent(typeof(principal))).currentCheq) {

@@ -133,25 +133,22 @@ public class collision_car : MonoBehaviour
             exp2.emit = true;
             var colliders = Physics.OverlapSphere(explosionPos, radius);
             //todo lo que esté en el radio de la explosion lo empujo 
-            Collider[] enumerator = colliders;
-            var index = 0;
-            var arrLength = enumerator.Length;
-            for (; index < arrLength; index++) {
+            for (var index = 0; index < colliders.Length; index++) {
                 // Destroyed colliders can still appear in the array as Unity nulls, so they are
                 // skipped.
-                if (!enumerator[index]) {
+                if (!colliders[index]) {
                     continue;
                 }
-                if (enumerator[index].rigidbody) {
-                    enumerator[index].rigidbody.isKinematic = false;
-                    enumerator[index].rigidbody.AddExplosionForce(power, explosionPos, radius);
+                if (colliders[index].rigidbody) {
+                    colliders[index].rigidbody.isKinematic = false;
+                    colliders[index].rigidbody.AddExplosionForce(power, explosionPos, radius);
                 }
                 //empujo los postes junto a los clones de los postes
-                if (enumerator[index].tag == "post_col") {
+                if (colliders[index].tag == "post_col") {
                     // Post colliders sit two levels under the body that holds the rigidbody, so
                     // that grandparent is pushed.
-                    enumerator[index].transform.parent.parent.rigidbody.isKinematic = false;
-                    enumerator[index].transform.parent.parent.rigidbody.AddExplosionForce(power, explosionPos, radius);
+                    colliders[index].transform.parent.parent.rigidbody.isKinematic = false;
+                    colliders[index].transform.parent.parent.rigidbody.AddExplosionForce(power, explosionPos, radius);
                 }
             }
             // Damage is cleared right after the blast so hits while burning start again from zero.
@@ -164,9 +161,8 @@ public class collision_car : MonoBehaviour
             transform.Find("WheelColliders").active = true;
             ((deformacion_jose) elbody.GetComponent(typeof(deformacion_jose))).resetea(); //uso la resetea del script del deformacion_jose vertex
             //centro de gravedad
-            var num = -1.5f;
             var vector = rigidbody.centerOfMass;
-            vector.y = num;
+            vector.y = -1.5f;
             rigidbody.centerOfMass = vector;
             can_coli = 0;
             secuencia_activada = false;
@@ -177,16 +173,12 @@ public class collision_car : MonoBehaviour
 
     public virtual void OnCollisionEnter(Collision collision)
     {
-        Vector3 impact;
-        ContactPoint[] enumerator = collision.contacts;
-        var index = 0;
-        var arrLength = enumerator.Length;
-        for (; index < arrLength; index++)
-            if (enumerator[index].thisCollider.name.Contains("esque")) {
-                impact = new Vector3();
+        ContactPoint[] contactos = collision.contacts;
+        for (var index = 0; index < contactos.Length; index++)
+            if (contactos[index].thisCollider.name.Contains("esque")) {
                 var dangerDamage = collision.relativeVelocity.sqrMagnitude;
                 can_coli += 0.0009f * dangerDamage;
-                impact = enumerator[index].point;
+                var impact = contactos[index].point;
                 // Squared speed above 10, about 3.2 m/s, makes sparks; the sound bands are at 20,
                 // 35 and about 44.7 m/s.
                 if (dangerDamage > 10) {
@@ -213,22 +205,20 @@ public class collision_car : MonoBehaviour
 
     public virtual void OnCollisionStay(Collision collision)
     {
-        ContactPoint[] enumerator = collision.contacts;
-        var index = 0;
-        var arrLength = enumerator.Length;
-        for (; index < arrLength; index++)
-            if (enumerator[index].thisCollider.name.Contains("esque")) {
+        ContactPoint[] contactos = collision.contacts;
+        for (var index = 0; index < contactos.Length; index++)
+            if (contactos[index].thisCollider.name.Contains("esque")) {
                 // A scrape fires once per collider change rather than on every physics step.
-                if (com_esque != enumerator[index].thisCollider.name) {
-                    com_esque = enumerator[index].thisCollider.name;
+                if (com_esque != contactos[index].thisCollider.name) {
+                    com_esque = contactos[index].thisCollider.name;
                     var danger = collision.relativeVelocity.sqrMagnitude;
                     if (danger > 10) {
-                        if (home.sound_fx) AudioSource.PlayClipAtPoint(expSound2, enumerator[index].point);
-                        chispas.transform.position = enumerator[index].point;
+                        if (home.sound_fx) AudioSource.PlayClipAtPoint(expSound2, contactos[index].point);
+                        chispas.transform.position = contactos[index].point;
                         // Scrapes add a fixed small damage, unlike impacts, which scale with
                         // speed.
                         can_coli += 0.00009f;
-                        ((deformacion_jose) elbody.GetComponent(typeof(deformacion_jose))).NearestVertexTo(enumerator[index].point, 0.01f);
+                        ((deformacion_jose) elbody.GetComponent(typeof(deformacion_jose))).NearestVertexTo(contactos[index].point, 0.01f);
                         StartCoroutine_Auto(apaga_chispas(0.2f));
                     }
                 }

@@ -38,7 +38,7 @@ public class floater_raycast : MonoBehaviour
             // The ray starts raycastHeightOffset above the point so it still hits water when the
             // point is submerged.
             var raycastPos = pos + new Vector3(0, raycastHeightOffset, 0);
-            var hitInfo = default(RaycastHit);
+            RaycastHit hitInfo;
             // Bit mask 16 limits the ray to layer 4.
             var layerMask = 16;
             // With no hit, waterLevel keeps the last value, which may come from another point.

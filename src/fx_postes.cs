@@ -39,11 +39,9 @@ public class fx_postes : MonoBehaviour
 
 	public virtual void Awake()
 	{
-		string x = base.transform.root.name;
-		if (x == "decoracion")
+		if (base.transform.root.name == "decoracion")
 		{
-			string x2 = base.transform.parent.name;
-			if (x2.Contains("perrero"))
+			if (base.transform.parent.name.Contains("perrero"))
 			{
 				// Under "decoracion", lifting the object out of a "perrero" parent leaves it
 				// directly under the root.
@@ -70,8 +68,7 @@ public class fx_postes : MonoBehaviour
 		// Also runs for posts that were never knocked loose, so every post ends at its saved pose.
 		base.transform.position = this.posi;
 		base.transform.localRotation = this.roti;
-		string x = base.transform.root.name;
-		if (x != "decoracion")
+		if (base.transform.root.name != "decoracion")
 		{
 			base.transform.rigidbody.isKinematic = true;
 		}

@@ -23,19 +23,16 @@ public class ojos_car : MonoBehaviour
 
 	public virtual void OnTriggerEnter(Collider other)
 	{
-		string name = other.name;
-		if (name == "hidrante")
+		if (other.name == "hidrante")
 		{
 			// Assumes every collider named "hidrante" carries fx_postes.
 			StartCoroutine(((fx_postes)other.GetComponent(typeof(fx_postes))).hidra());
 		}
-		string tag = other.transform.root.tag;
-		if (tag == "car_fake")
+		if (other.transform.root.tag == "car_fake")
 		{
 			StartCoroutine(((ai_simple)other.transform.root.GetComponent(typeof(ai_simple))).parate());
 		}
-		string tag2 = other.transform.root.tag;
-		if (tag2 == "Padre_postes")
+		if (other.transform.root.tag == "Padre_postes")
 		{
 			// A hit collider with a rigidbody is the post itself; otherwise the post is two levels
 			// up the hierarchy.
@@ -78,8 +75,7 @@ public class ojos_car : MonoBehaviour
 				}
 			}
 		}
-		string tag3 = other.transform.tag;
-		if (tag3 == "agua")
+		if (other.transform.tag == "agua")
 		{
 			// Water below a tunnel does not count while the car is inside one.
 			if (!this.bol_tunel)
@@ -90,8 +86,7 @@ public class ojos_car : MonoBehaviour
 				StartCoroutine(this.apagaHumo());
 			}
 		}
-		string tag4 = other.transform.tag;
-		if (tag4 == "tunel")
+		if (other.transform.tag == "tunel")
 		{
 			this.bol_tunel = true;
 			this.luces_tunel.active = true;
@@ -108,8 +103,7 @@ public class ojos_car : MonoBehaviour
 
 	public virtual void OnTriggerExit(Collider other)
 	{
-		string tag = other.transform.tag;
-		if (tag == "tunel")
+		if (other.transform.tag == "tunel")
 		{
 			// Leaving a tunnel below y -37 resets the player.
 			if (this.transform.position.y < -37f)

@@ -22,8 +22,7 @@ public class parche_agua : MonoBehaviour
 	public virtual void OnTriggerEnter(Collider other)
 	{
 		Debug.Log(RuntimeServices.op_Addition("entrando tunel ", other.tag));
-		string tag = other.tag;
-		if (tag == "col_carro")
+		if (other.tag == "col_carro")
 		{
 			// Swapping the tag keeps rules keyed on "col_carro" from acting on the car while it is
 			// inside.
@@ -33,8 +32,7 @@ public class parche_agua : MonoBehaviour
 
 	public virtual void OnTriggerExit(Collider other)
 	{
-		string tag = other.tag;
-		if (tag == "col_carro2")
+		if (other.tag == "col_carro2")
 		{
 			other.tag = "col_carro";
 			Debug.Log(RuntimeServices.op_Addition("saliendo tunel ", other.tag));

@@ -1004,8 +1004,7 @@ public class principal : MonoBehaviour {
 
 			informacion.guiText.text = clasificacion;
 		
-			int temp = home.current_level+1;
-			mensaje = "#MidtownCrazyRace Level "+temp+" >\n"+clasificacion;
+			mensaje = "#MidtownCrazyRace Level "+(home.current_level+1)+" >\n"+clasificacion;
 			print(mensaje);
 		}
 		
@@ -1033,8 +1032,7 @@ public class principal : MonoBehaviour {
 			// is measured from "go" (ahora2), not from the last checkpoint.
 			if (currentCheq==total_checks){
 				
-				float mitiempo = new float();
-				mitiempo = Time.time -ahora2;
+				float mitiempo = Time.time -ahora2;
 			
 		
 				float seconds2 = mitiempo%60;
@@ -1084,8 +1082,7 @@ public class principal : MonoBehaviour {
 				ensena_clasif=true;
 				informacion.guiText.text = clasificacion;
 		
-				int temp = home.current_level+1;
-				mensaje = "#MidtownCrazyRace Level "+temp+" >\n"+clasificacion;
+				mensaje = "#MidtownCrazyRace Level "+(home.current_level+1)+" >\n"+clasificacion;
 				print(mensaje);
 				
 				// At most two pieces means only one line has been recorded, so the victory sound
@@ -1129,9 +1126,8 @@ public class principal : MonoBehaviour {
 
      public IEnumerator restart(){
     
-    float temp =0.23f;
     	Color x = bpausa.color;
-		x.a = temp;
+		x.a = 0.23f;
 		bpausa.color = x;
 		
      bpausa.texture = pausatexture;
@@ -1198,9 +1194,8 @@ public class principal : MonoBehaviour {
 		if (Time.timeScale==0) {
 			AudioListener.pause = false;
 			
-			float temp =0.23f;
 			Color x = bpausa.color;
-		x.a = temp;
+		x.a = 0.23f;
 		bpausa.color = x;
 		
 			bpausa.texture = pausatexture;
@@ -1217,9 +1212,8 @@ public class principal : MonoBehaviour {
 		} else {
 			AudioListener.pause = true;
 			
-			float temp2 =0.5f;
 			Color xx = bpausa.color;
-		xx.a = temp2;
+		xx.a = 0.5f;
 		bpausa.color = xx;
 		bpausa.texture = playtexture;
 			
