@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityScript.Lang;
 
 /// <summary>
-/// Has no behaviour beyond its constructor and an empty Main.
+/// Has no behaviour of its own.
 /// </summary>
 [Serializable]
 public class cullo : MonoBehaviour

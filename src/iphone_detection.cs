@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// Only the empty Main is shown; nothing in this class acts yet.
+/// Has no behaviour of its own.
 /// </summary>
 [Serializable]
 public class iphone_detection : MonoBehaviour

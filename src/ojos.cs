@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// Only the public cual field and an empty Main are shown.
+/// Holds the public field cual and has no behaviour of its own.
 /// </summary>
 [Serializable]
 public class ojos : MonoBehaviour
