@@ -683,7 +683,7 @@ public class PlayerCar_Script : MonoBehaviour
 			}
 		}
 	}
-	public virtual void fooo()
+	public virtual void anota_llegada()
 	{
 		((principal) GameObject.Find("zzMain").GetComponent(typeof(principal))).lineademeta(placa.text);
 	}
@@ -691,7 +691,7 @@ public class PlayerCar_Script : MonoBehaviour
 	{
 		if (!llegue) {
 			llegue=true;
-			fooo();
+			anota_llegada();
 			inputTorque = 0;
 			FrontLeftWheel.motorTorque = 0;
 			FrontRightWheel.motorTorque = 0;

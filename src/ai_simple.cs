@@ -278,10 +278,10 @@ public class ai_simple : MonoBehaviour
 	        if(dirForward != Vector3.zero)
 	        {
 	            newRot = Quaternion.LookRotation(dirForward, rcHit.normal);
-	            Vector3 val1 = new Vector3(newRot.eulerAngles.x, transform.eulerAngles.y, newRot.eulerAngles.z);
+	            Vector3 angulos = new Vector3(newRot.eulerAngles.x, transform.eulerAngles.y, newRot.eulerAngles.z);
 	            
 	            Quaternion rotacion = sombra.rotation;
-	            rotacion.eulerAngles = val1;
+	            rotacion.eulerAngles = angulos;
 	            sombra.rotation = rotacion;
 	            sombra.transform.position = rcHit.point + new Vector3(0, 0.01f, 0);
 	        }

@@ -73,8 +73,8 @@ public class flecha : MonoBehaviour
         if (comienza) if (carro) {
             // More than 135 degrees between arrow and car turns the arrow red, meaning the target
             // is roughly behind.
-            var num = Quaternion.Angle(transform.rotation, carro.transform.rotation);
-            if (num > 135) renderer.material.SetColor("_Color", Color.red);
+            var angulo = Quaternion.Angle(transform.rotation, carro.transform.rotation);
+            if (angulo > 135) renderer.material.SetColor("_Color", Color.red);
             else renderer.material.SetColor("_Color", Color.green);
             transform.LookAt(tr);
         }

@@ -198,8 +198,8 @@ public class principal : MonoBehaviour {
 		hand.active = true;
 		hand.transform.localPosition = new Vector3(0,-500,0);
 		
-		int TempA = Random.Range(0,4);
-		int TempB = Random.Range(0,4);
+		int puestoA = Random.Range(0,4);
+		int puestoB = Random.Range(0,4);
 
 		pos_hor[0] = -2;
 		pos_hor[1] = 2;
@@ -240,15 +240,15 @@ public class principal : MonoBehaviour {
 				sartpos[3] = puntos[0].position+new Vector3(0,-0.5f,0)+31*puntos[0].forward+pos_hor[3]*puntos[0].right;
 				
 				// Swaps two random start slots so the player does not always start in the same
-				// place. When TempA equals TempB nothing changes. pos_hor is swapped in the same
+				// place. When puestoA equals puestoB nothing changes. pos_hor is swapped in the same
 				// way so each slot keeps its lateral offset for the LookAt below.
-				var temp2 = sartpos[TempA];
-				sartpos[TempA] = sartpos[TempB];
-				sartpos[TempB] = temp2;
+				var temp2 = sartpos[puestoA];
+				sartpos[puestoA] = sartpos[puestoB];
+				sartpos[puestoB] = temp2;
 				
-				var temp22 = pos_hor[TempA];
-				pos_hor[TempA] = pos_hor[TempB];
-				pos_hor[TempB] = temp22;
+				var temp22 = pos_hor[puestoA];
+				pos_hor[puestoA] = pos_hor[puestoB];
+				pos_hor[puestoB] = temp22;
 				
 
 				for (var i=0; i<3; i++){
@@ -326,9 +326,9 @@ public class principal : MonoBehaviour {
 				cont++;
 				// Spawns a traffic car on every 5th waypoint, or every 15th in mode 2. A waypoint
 				// named "90" only resets the counter.
-				int caribe = 5;
-				if (home.tipo_juego==2) caribe = 15;
-				if (cont==caribe){
+				int intervalo = 5;
+				if (home.tipo_juego==2) intervalo = 15;
+				if (cont==intervalo){
 					
 					if (tr.name!="90"){
 					cont=0;
@@ -498,8 +498,8 @@ public class principal : MonoBehaviour {
 		
 		
 		 nivel = GameObject.Find(level);
-		 int TempA = Random.Range(0,4);
-		 int TempB = Random.Range(0,4);
+		 int puestoA = Random.Range(0,4);
+		 int puestoB = Random.Range(0,4);
 		
 		busca2();
 		
