@@ -137,7 +137,7 @@ public class PlayerCar_Script : MonoBehaviour
 
 	public bool DeDia;
 
-	private float velocidad;
+	private float velocidad_cuadrado;
 
 	public float velo;
 
@@ -432,7 +432,7 @@ public class PlayerCar_Script : MonoBehaviour
 	{
 		if (soyyo) {
 			ShiftGears();
-			if (velocidad < 100) {
+			if (velocidad_cuadrado < 100) {
 				frenando=1;
 			}
 			if (!llegue && comienza && Es_Robot && !pausa) {
@@ -475,7 +475,7 @@ public class PlayerCar_Script : MonoBehaviour
 				// Throttled to every 0.1 s. Rivals advance nextActionTime in the navigation block
 				// below, and the player advances it here, so each car steps the timer only once.
 				if (Time.time > nextActionTime) {
-					velocidad = rigidbody.velocity.sqrMagnitude;
+					velocidad_cuadrado = rigidbody.velocity.sqrMagnitude;
 					velo = rigidbody.velocity.magnitude;
 					if (!Es_Robot) {
 						nextActionTime += period;
@@ -638,9 +638,9 @@ public class PlayerCar_Script : MonoBehaviour
 		if (!bol_girando && !retrocede) {
 			// Both targets are flattened to the car's height, so only the horizontal offset
 			// steers: x/distance acts as a sine of the heading error.
-			Vector3 direcc2 = transform.InverseTransformPoint(new Vector3(punto.x,transform.position.y,punto.z));
-			Vector3 direcc = transform.InverseTransformPoint(new Vector3(punto2.x,transform.position.y,punto2.z));
-			float distancia = direcc2.magnitude;
+			Vector3 direcc = transform.InverseTransformPoint(new Vector3(punto.x,transform.position.y,punto.z));
+			Vector3 direcc2 = transform.InverseTransformPoint(new Vector3(punto2.x,transform.position.y,punto2.z));
+			float distancia = direcc.magnitude;
 			// A target more than 10 units above the car, within 20 units and nearly in line with
 			// it, means the car has fallen below the track, so it respawns.
 			if ((punto.y - transform.position.y > 10 && distancia < 20 && Mathf.Abs(punto.x - transform.position.x) < 5)) {
@@ -648,16 +648,16 @@ public class PlayerCar_Script : MonoBehaviour
 				MonoBehaviour.print("acaaaaaa " + (punto.x - transform.position.x));
 				StartCoroutine(resetea());
 			}
-			inputSteer = direcc2.x / distancia;
+			inputSteer = direcc.x / distancia;
 			if (!retrocede && !bol_girando) {
 				if (inputSteer * inputSteer < 0.1f) {
 					// Near-straight heading: the car drives unless the following point turns
 					// sharply (about 18° or more) while speed-squared is over 400, in which case
 					// it brakes.
-					if (!(direcc.x * direcc.x > (0.1f * direcc.sqrMagnitude)) || velocidad <= 400) {
+					if (!(direcc2.x * direcc2.x > (0.1f * direcc2.sqrMagnitude)) || velocidad_cuadrado <= 400) {
 						backLeft.brakeTorque = 0;
 						backRight.brakeTorque = 0;
-						inputTorque = direcc2.z / distancia - Mathf.Abs(inputSteer);
+						inputTorque = direcc.z / distancia - Mathf.Abs(inputSteer);
 						luces_freno[0].renderer.enabled=false;
 						luces_freno[1].renderer.enabled=false;
 					} else {
@@ -672,13 +672,13 @@ public class PlayerCar_Script : MonoBehaviour
 						inputTorque = 2;
 						inputSteer = 0.6f;
 					}
-				} else if (velocidad > 100) {
+				} else if (velocidad_cuadrado > 100) {
 					StartCoroutine(frena());
 				} else {
 					inputTorque = 2.4f;
 				}
 			}
-			if (velocidad > 256) {
+			if (velocidad_cuadrado > 256) {
 				bol_reset=false;
 			}
 		}
