@@ -997,7 +997,7 @@ public class principal : MonoBehaviour {
 			
 		// Counts the finishers so far. Every entry ends with "\n", so Split returns one more piece
 		// than there are lines. An empty list gives 1 and the first finisher is numbered "1.".
-		int num = clasificacion.Split("\n"[0]).Length;
+		int num = clasificacion.Split('\n').Length;
 		clasificacion = clasificacion+(num)+". "+quien+"  "+tiempo+"\n";
 			
 		if (ensena_clasif){
@@ -1087,9 +1087,9 @@ public class principal : MonoBehaviour {
 				
 				// At most two pieces means only one line has been recorded, so the victory sound
 				// plays only for the first finisher.
-				int numeroditos = clasificacion.Split("\n"[0]).Length;
+				int piezas = clasificacion.Split('\n').Length;
 				
-				if (numeroditos<=2 && home.sound_fx) AudioSource.PlayClipAtPoint(victoria,transform.position);
+				if (piezas<=2 && home.sound_fx) AudioSource.PlayClipAtPoint(victoria,transform.position);
 			
 			if (Network.isServer) StartCoroutine(menu1.GetComponent<fx_menu>().enciende());
 		} else
