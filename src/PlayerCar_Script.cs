@@ -372,7 +372,7 @@ public class PlayerCar_Script : MonoBehaviour
 	}
 	public virtual void Acelera()
 	{
-		MonoBehaviour.print("aca");
+		print("aca");
 		luces_freno[2].renderer.enabled=false;
 		luces_freno[3].renderer.enabled=false;
 		estoyAcelerando = true;
@@ -400,7 +400,7 @@ public class PlayerCar_Script : MonoBehaviour
 		transform.LookAt(punto);
 		yield return null;
 		yield return new WaitForSeconds(10);
-		MonoBehaviour.print("aca");
+		print("aca");
 	}
 	public virtual IEnumerator gira()
 	{
@@ -644,8 +644,8 @@ public class PlayerCar_Script : MonoBehaviour
 			// A target more than 10 units above the car, within 20 units and nearly in line with
 			// it, means the car has fallen below the track, so it respawns.
 			if ((punto.y - transform.position.y > 10 && distancia < 20 && Mathf.Abs(punto.x - transform.position.x) < 5)) {
-				MonoBehaviour.print((punto.y - transform.position.y) + " y rwm " + distancia);
-				MonoBehaviour.print("acaaaaaa " + (punto.x - transform.position.x));
+				print((punto.y - transform.position.y) + " y rwm " + distancia);
+				print("acaaaaaa " + (punto.x - transform.position.x));
 				StartCoroutine(resetea());
 			}
 			inputSteer = direcc.x / distancia;
